@@ -31,8 +31,8 @@ namespace Brarovo.Front.Api.ComBumpBar.UnitTests
         }
 
         /// <summary>
-        /// Missing or unreadable parts of the connection string and an unknown handshake take the
-        /// defaults.
+        /// Missing or unreadable parts of the connection string, a missing connection string and an
+        /// unknown handshake take the defaults.
         /// </summary>
         [Test]
         public void TestMissingOrInvalidPartsTakeDefaults()
@@ -52,6 +52,13 @@ namespace Brarovo.Front.Api.ComBumpBar.UnitTests
             Assert.AreEqual(Parity.None, invalidConfig.Parity);
             Assert.AreEqual(StopBits.One, invalidConfig.StopBits);
             Assert.AreEqual(Handshake.None, invalidConfig.PortHandshake);
+
+            var (missingConfig, written) = Load(TestSetup.ConfigXml.Replace("<ConnectionString>COM3,9600,7,E,2</ConnectionString>", ""));
+
+            Assert.AreEqual("COM1", missingConfig.PortName);
+            Assert.AreEqual(1200, missingConfig.BaudRate);
+            Assert.AreEqual(Handshake.RequestToSend, missingConfig.PortHandshake);
+            StringAssert.Contains("<ConnectionString>COM1,1200,8,N,1</ConnectionString>", written);
         }
 
         /// <summary>

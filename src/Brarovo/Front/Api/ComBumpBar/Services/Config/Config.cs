@@ -198,9 +198,10 @@ namespace Brarovo.Front.Api.ComBumpBar.Services.Config
 
         private void ParseConnectionString()
         {
-            // A connection string lacking ConnectionString in the file leaves it null, and Split
-            // then throws here. Missing trailing parts use defaults, so "COM3,9600" gives 9600
-            // baud, 8 data bits, no parity, one stop bit.
+            // A file lacking ConnectionString takes the default one, which Save writes back.
+            // Missing trailing parts use defaults, so "COM3,9600" gives 9600 baud, 8 data bits, no
+            // parity, one stop bit.
+            ConnectionString = ConnectionString ?? DefaultConnectionString;
             var values = ConnectionString.Split(',');
 
             PortName = values.Length >= 1 ? values[0] : DefaultPortName;
