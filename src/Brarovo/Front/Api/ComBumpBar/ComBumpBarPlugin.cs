@@ -96,15 +96,16 @@ namespace Brarovo.Front.Api.ComBumpBar
                 // logged and discarded.
                 if (!string.IsNullOrEmpty(fullDataStr))
                 {
-                    clearBufferCts = new CancellationTokenSource();
-                    Task.Delay(clearBufferTimeout, clearBufferCts.Token)
+                    var cancellation = clearBufferCts = new CancellationTokenSource();
+                    Task.Delay(clearBufferTimeout, cancellation.Token)
                         .ContinueWith(_ =>
                         {
                             lock (gate)
                             {
-                                // The token check covers a cancel that raced with the delay
-                                // completing, since NotOnCanceled alone cannot catch it.
-                                if (clearBufferCts.IsCancellationRequested || string.IsNullOrEmpty(fullDataStr))
+                                // The check of this timer's own source covers a cancel that raced
+                                // with the delay completing, since NotOnCanceled alone cannot
+                                // catch it, even once newer data has replaced the field.
+                                if (cancellation.IsCancellationRequested || string.IsNullOrEmpty(fullDataStr))
                                     return;
 
                                 PluginContext.Log.Warn($"Unknown pattern \"{fullDataStr}\" deleted");
