@@ -45,12 +45,13 @@ namespace Brarovo.Front.Api.ComBumpBar.Services.SerialPortListener
                         DtrEnable = config.DtrEnable,
                         RtsEnable = config.RtsEnable
                     };
-                }
 
-                // The handler is attached only after Open succeeds, so a failed attempt leaves no
-                // subscription on the port.
-                port.Open();
-                port.DataReceived += Port_DataReceived;
+                    // The handler is attached only after Open succeeds, so a failed attempt leaves
+                    // no subscription on the port; both stay under the lock so that Dispose can't
+                    // run between them and leave the port open.
+                    port.Open();
+                    port.DataReceived += Port_DataReceived;
+                }
 
                 PluginContext.Log.Info("Port opened");
             }
@@ -69,17 +70,18 @@ namespace Brarovo.Front.Api.ComBumpBar.Services.SerialPortListener
 
         private void Port_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
-            // Eof notifications carry no data to forward.
-            if (disposed || e.EventType == SerialData.Eof)
-                return;
-
-            var readLength = port.BytesToRead;
-
-            var localBuffer = new byte[readLength];
-            var readBytes = port.Read(localBuffer, 0, readLength);
-
+            // The port is read under the lock, so that Dispose can't close it meanwhile.
             lock (gate)
             {
+                // Eof notifications carry no data to forward.
+                if (disposed || e.EventType == SerialData.Eof)
+                    return;
+
+                var readLength = port.BytesToRead;
+
+                var localBuffer = new byte[readLength];
+                var readBytes = port.Read(localBuffer, 0, readLength);
+
                 // Read can return fewer bytes than BytesToRead reported, so the buffer is trimmed
                 // to what was actually read.
                 Array.Resize(ref localBuffer, readBytes);
