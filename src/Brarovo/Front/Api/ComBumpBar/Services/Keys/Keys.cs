@@ -13,18 +13,18 @@ namespace Brarovo.Front.Api.ComBumpBar.Services.Keys
         /// <summary> https://learn.microsoft.com/en-us/windows/win32/inputdev/virtual-key-codes </summary>
         public static readonly Dictionary<string, VirtualKeyCode> SpecialKeyNames = new Dictionary<string, VirtualKeyCode>
         {
-            { "-", (VirtualKeyCode)Convert.ToUInt16("BD", 16) },
-            { "+", (VirtualKeyCode)Convert.ToUInt16("BB", 16) },
-            { "\\", (VirtualKeyCode)Convert.ToUInt16("DC", 16) },
-            { "[", (VirtualKeyCode)Convert.ToUInt16("DB", 16) },
-            { "]", (VirtualKeyCode)Convert.ToUInt16("DD", 16) },
-            { ";", (VirtualKeyCode)Convert.ToUInt16("BA", 16) },
-            { "'", (VirtualKeyCode)Convert.ToUInt16("DE", 16) },
-            { ",", (VirtualKeyCode)Convert.ToUInt16("BC", 16) },
-            { ".", (VirtualKeyCode)Convert.ToUInt16("BE", 16) },
-            { "?", (VirtualKeyCode)Convert.ToUInt16("BF", 16) },
-            { "~", (VirtualKeyCode)Convert.ToUInt16("C0", 16) },
-            { " ", (VirtualKeyCode)Convert.ToUInt16("20", 16) },
+            { "-", VirtualKeyCode.OemMinus },
+            { "+", VirtualKeyCode.OemPlus },
+            { "\\", VirtualKeyCode.OemPipe },
+            { "[", VirtualKeyCode.OemOpenBrackets },
+            { "]", VirtualKeyCode.OemCloseBrackets },
+            { ";", VirtualKeyCode.OemSemicolon },
+            { "'", VirtualKeyCode.OemQuotes },
+            { ",", VirtualKeyCode.OemComma },
+            { ".", VirtualKeyCode.OemPeriod },
+            { "?", VirtualKeyCode.OemQuestion },
+            { "~", VirtualKeyCode.OemTilde },
+            { " ", VirtualKeyCode.Space },
         };
 
         /// <summary>
