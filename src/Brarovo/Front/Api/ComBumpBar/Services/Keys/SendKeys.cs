@@ -15,7 +15,6 @@ namespace Brarovo.Front.Api.ComBumpBar.Services.Keys
         public static void SendKey(string value)
         {
             WinApi.SendInputStruct[] inputs;
-            var sent = 0u;
 
             try
             {
@@ -38,7 +37,7 @@ namespace Brarovo.Front.Api.ComBumpBar.Services.Keys
                 return;
             }
 
-            sent = WinApi.SendInput((uint)inputs.Length, inputs, Marshal.SizeOf(typeof(WinApi.SendInputStruct)));
+            var sent = WinApi.SendInput((uint)inputs.Length, inputs, Marshal.SizeOf(typeof(WinApi.SendInputStruct)));
 
             // SendInput returns how many events were inserted; fewer than requested means part of
             // the sequence was blocked.
