@@ -26,7 +26,7 @@ namespace Brarovo.Front.Api.ComBumpBar
 
         private string fullDataStr = string.Empty;
 
-        private readonly System.TimeSpan clearBufferTimeout = System.TimeSpan.FromMilliseconds(100);
+        private readonly TimeSpan clearBufferTimeout = TimeSpan.FromMilliseconds(100);
         private CancellationTokenSource clearBufferCts = new CancellationTokenSource();
         private Task sendKeyboardInputTask = Task.CompletedTask;
 
