@@ -1,6 +1,5 @@
 using Brarovo.Front.Api.ComBumpBar.Serializer;
 using static Brarovo.Front.Api.ComBumpBar.Services.Keys.WinApi;
-using System;
 using System.Collections.Generic;
 
 namespace Brarovo.Front.Api.ComBumpBar.Services.Keys
